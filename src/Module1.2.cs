@@ -1313,7 +1313,7 @@ internal partial class Module1
     internal unsafe static ValueType GetLockHandle()
     {
         // A zero handle means no lock object is stored, and null is returned.
-        if (csz != null)
+        if (csz != 0)
         {
             IntPtr handle = new IntPtr((void*)csz);
             return (ValueType)GCHandle.FromIntPtr(handle);
