@@ -55,19 +55,33 @@ internal partial class Module1
     internal unsafe static void* StringInsert(void* self, ulong _Off, void* _Ptr, ulong _Count, ulong charSize)
     {
         ulong size = *(ulong*)((byte*)self + 16);
-        byte* data = StringReserve(self, size + _Count, charSize);
+        byte* data = StringData(self, charSize);
+        // Text that lies in the string's own buffer (inline: its 16 bytes) goes through a copy first,
+        // as growing the buffer or moving the tail would overwrite it.
+        if ((byte*)_Ptr >= data && (byte*)_Ptr < data + (data == self ? 16 : (*(ulong*)((byte*)self + 24) + 1) * charSize))
+        {
+            byte* copy = stackalloc byte[32];
+            memset(copy, 0, 32);
+            StringInsert(copy, 0, _Ptr, _Count, charSize);
+            StringInsert(self, _Off, StringData(copy, charSize), _Count, charSize);
+            StringDestroy(copy, charSize);
+            return self;
+        }
+        data = StringReserve(self, size + _Count, charSize);
         memmove(data + (_Off + _Count) * charSize, data + _Off * charSize, (size - _Off + 1) * charSize);
         memcpy(data + _Off * charSize, _Ptr, _Count * charSize);
         *(ulong*)((byte*)self + 16) = size + _Count;
         return self;
     }
 
-    // Empties the string, its terminating zero included, and inserts the new text.
+    // Empties the string and inserts the new text, which may lie in the string itself, then ends it
+    // with a zero in place of the old first character that moved up behind it.
     internal unsafe static void* StringAssign(void* self, void* _Ptr, ulong _Count, ulong charSize)
     {
         *(ulong*)((byte*)self + 16) = 0;
-        memset(StringData(self, charSize), 0, charSize);
-        return StringInsert(self, 0, _Ptr, _Count, charSize);
+        StringInsert(self, 0, _Ptr, _Count, charSize);
+        memset(StringData(self, charSize) + _Count * charSize, 0, charSize);
+        return self;
     }
 
     // Frees the heap buffer, if any, and leaves the string all-zero, an empty string.

@@ -78,4 +78,36 @@ public unsafe class StringTests
         Module1.WStringVectorDestroyRange(null, s, s + 3);
         Assert.True(Read.AllZero(s, 96));
     }
+
+    // Text that lies in the string itself reads as a copy of it, also when the buffer grows.
+    [Fact]
+    public void StringTakesItsOwnTextAcrossGrowth()
+    {
+        cg* o = stackalloc cg[1];
+        fr* d = stackalloc fr[1];
+        new System.Span<byte>(o, 32).Clear();
+        new System.Span<byte>(d, 32).Clear();
+        fixed (byte* narrow = "short"u8)
+        fixed (char* wide = "tiny")
+        {
+            Module1.ddc(o, (sbyte*)narrow);
+            for (int i = 0; i < 3; i++)
+            {
+                Module1.dde(o, *(ulong*)((byte*)o + 24) < 16 ? (sbyte*)o : *(sbyte**)o);
+            }
+            Assert.Equal(string.Concat(System.Linq.Enumerable.Repeat("short", 8)), Read.Text(o));
+            Module1.ddd(o, *(sbyte**)o + 1);
+            Module1.ddd(o, *(sbyte**)o);
+            Assert.Equal(string.Concat(System.Linq.Enumerable.Repeat("short", 8)).Substring(1), Read.Text(o));
+
+            Module1.dfm(d, wide);
+            Module1.WStringAppendAssign(d, d);
+            Module1.WStringAppendAssign(d, d);
+            Module1.WStringInsert(d, 4, *(char**)d);
+            Assert.Equal(string.Concat(System.Linq.Enumerable.Repeat("tiny", 8)), Read.Text(d));
+        }
+
+        Module1.EntryDestroyInPlace(o);
+        Module1.WStringVectorDestroyRange(null, d, d + 1);
+    }
 }
