@@ -47,8 +47,9 @@ internal partial class Module1
         memcpy(pvargDest, pvargSrc, 24);
         if (vt == 8)
         {
+            // A null BSTR is an empty string and its copy stays null.
             IntPtr bstr = *(IntPtr*)((byte*)pvargSrc + 8);
-            *(IntPtr*)((byte*)pvargDest + 8) = Marshal.StringToBSTR(Marshal.PtrToStringBSTR(bstr));
+            *(IntPtr*)((byte*)pvargDest + 8) = bstr == IntPtr.Zero ? IntPtr.Zero : Marshal.StringToBSTR(Marshal.PtrToStringBSTR(bstr));
         }
         return 0;
     }

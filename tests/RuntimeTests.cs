@@ -24,6 +24,10 @@ public unsafe class RuntimeTests
         Assert.Equal(8, *(ushort*)target);
         Assert.NotEqual(text, *(IntPtr*)(target + 8));
         Assert.Equal("some text", Marshal.PtrToStringBSTR(*(IntPtr*)(target + 8)));
+        *(IntPtr*)(source + 8) = IntPtr.Zero;
+        Module1.VariantCopyConstruct((_variant_t*)target, (_variant_t*)source);
+        Assert.Equal(8, *(ushort*)target);
+        Assert.Equal(IntPtr.Zero, *(IntPtr*)(target + 8));
 
         *(ushort*)source = 9;
         COMException refused = Assert.Throws<COMException>(() => { Module1.VariantCopyConstruct((_variant_t*)target, (_variant_t*)source); });
