@@ -158,7 +158,7 @@ internal partial class Module1
 
     internal unsafe static void dee(ft* self)
     {
-        dgr(self, *(FNELicense**)self, *(FNELicense**)((byte*)self + 8));
+        FNELicenseVectorDestroyRange(self, *(FNELicense**)self, *(FNELicense**)((byte*)self + 8));
         VectorFree(self);
     }
 

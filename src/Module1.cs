@@ -52,7 +52,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal static long cxe()
+	internal static long DifferenceMax()
 	{
 		long result = 9223372036854775807L;
 		return result;
@@ -92,13 +92,13 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void cxk(sbyte* _Left, sbyte* _Right)
+	internal unsafe static void CharTraitsAssign(sbyte* _Left, sbyte* _Right)
 	{
 		*_Left = *_Right;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool cxl(sbyte* _Left, sbyte* _Right)
+	internal unsafe static bool CharTraitsEquals(sbyte* _Left, sbyte* _Right)
 	{
 		int result;
 		if (*_Left == *_Right)
@@ -113,13 +113,13 @@ internal partial class Module1
 		return result2;
 	}
 
-	internal unsafe static sbyte cxm(int* _Meta)
+	internal unsafe static sbyte CharTraitsToCharType(int* _Meta)
 	{
 		sbyte result = (sbyte)(*_Meta);
 		return result;
 	}
 
-	internal unsafe static int cxn(sbyte* _Ch)
+	internal unsafe static int CharTraitsToIntType(sbyte* _Ch)
 	{
 		// Goes through byte so that negative characters come out as 0 to 255 rather than
 		// sign-extended.
@@ -128,7 +128,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool cxo(int* _Left, int* _Right)
+	internal unsafe static bool CharTraitsEqIntType(int* _Left, int* _Right)
 	{
 		int result;
 		if (*_Left == *_Right)
@@ -147,7 +147,7 @@ internal partial class Module1
 	/// Returns the stored value unless it is -1. For -1 it gives 0, because num is fixed at -1 and
 	/// the num == 0 test never holds.
 	/// </summary>
-	internal unsafe static int cxp(int* _Meta)
+	internal unsafe static int CharTraitsNotEof(int* _Meta)
 	{
 		int num = -1;
 		int result;
@@ -172,17 +172,17 @@ internal partial class Module1
 		return result3;
 	}
 
-	internal static int cxq()
+	internal static int CharTraitsEof()
 	{
 		int result = -1;
 		return result;
 	}
 
-	internal unsafe static void cxr(std._Container_base0* _Mycont)
+	internal unsafe static void ContainerBaseOrphanAll(std._Container_base0* _Mycont)
 	{
 	}
 
-	internal unsafe static void cxs(std._Iterator_base0* _Left, void* _Right)
+	internal unsafe static void IteratorBaseAdopt(std._Iterator_base0* _Left, void* _Right)
 	{
 	}
 
@@ -190,7 +190,7 @@ internal partial class Module1
 	/// Clears the first eight bytes of self and ignores _Right.
 	/// </summary>
 	[SpecialName]
-	internal unsafe static std._Container_base12* cxt(std._Container_base12* self, std._Container_base12* _Right)
+	internal unsafe static std._Container_base12* ContainerBaseAssign(std._Container_base12* self, std._Container_base12* _Right)
 	{
 		*(long*)self = 0L;
 		return self;
@@ -199,7 +199,7 @@ internal partial class Module1
 	/// <summary>
 	/// With a null parent the iterator field is left unchanged.
 	/// </summary>
-	internal unsafe static void cxw(std._Iterator_base12* self, std._Container_base12* _Parent)
+	internal unsafe static void IteratorBaseAdopt(std._Iterator_base12* self, std._Container_base12* _Parent)
 	{
 		if (_Parent != null)
 		{
@@ -208,19 +208,19 @@ internal partial class Module1
 		}
 	}
 
-	internal static ulong cxx(ulong _Count)
+	internal static ulong NarrowCharByteCount(ulong _Count)
 	{
 		ulong result = _Count;
 		return result;
 	}
 
-	internal unsafe static void* cxy(ulong _Bytes)
+	internal unsafe static void* DefaultAllocate(ulong _Bytes)
 	{
 		void* result = Module1.@new(_Bytes);
 		return result;
 	}
 
-	internal static ulong cya(ulong _Len)
+	internal static ulong ConvertSize(ulong _Len)
 	{
 		ulong result = _Len;
 		return result;
@@ -362,13 +362,13 @@ internal partial class Module1
 		Module1.del(self);
 	}
 
-	internal unsafe static sbyte* dco(std.gf* self)
+	internal unsafe static sbyte* StringIteratorUnwrapped(std.gf* self)
 	{
 		sbyte* result = (sbyte*)(*(long*)self);
 		return result;
 	}
 
-	internal unsafe static sbyte* dcq(std.gg* self)
+	internal unsafe static sbyte* StringConstIteratorUnwrapped(std.gg* self)
 	{
 		sbyte* result = (sbyte*)(*(long*)self);
 		return result;
@@ -407,81 +407,81 @@ internal partial class Module1
 		return Module1.dfv(self, _Ptr, num);
 	}
 
-	internal unsafe static void ddq(std.gy* self)
+	internal unsafe static void WStringAllocatorBaseDestroy(std.gy* self)
 	{
 	}
 
-	internal unsafe static void ddr(std.gz* self)
+	internal unsafe static void StringAllocatorBaseDestroy(std.gz* self)
 	{
 	}
 
-	internal unsafe static void ddu(std.hd* self)
+	internal unsafe static void WStringValPairDestroy(std.hd* self)
 	{
 	}
 
-	internal unsafe static void ddv(std.he* self)
+	internal unsafe static void StringValPairDestroy(std.he* self)
 	{
 	}
 
-	internal unsafe static void ddw(std.hi* self)
+	internal unsafe static void WStringValDestroy(std.hi* self)
 	{
 	}
 
-	internal unsafe static void ddx(std.hj* self)
+	internal unsafe static void StringValDestroy(std.hj* self)
 	{
 	}
 
-	internal unsafe static sbyte* ddy(sbyte* _Val)
+	internal unsafe static sbyte* NarrowCharAddressOf(sbyte* _Val)
 	{
 		sbyte* result = _Val;
 		return result;
 	}
 
-	internal unsafe static std.cg** dea(std.hl* self)
+	internal unsafe static std.cg** EntryPairFirstGet(std.hl* self)
 	{
 		std.cg** ptr = (std.cg**)self;
 		return ptr;
 	}
 
-	internal unsafe static std.cg** fji(std.hl* self)
+	internal unsafe static std.cg** EntryPairFirstRef(std.hl* self)
 	{
 		std.cg** ptr = (std.cg**)self;
 		return ptr;
 	}
 
-	internal unsafe static FNELicense** dec(std.hm* self)
+	internal unsafe static FNELicense** FNELicensePairFirstGet(std.hm* self)
 	{
 		FNELicense** ptr = (FNELicense**)self;
 		return ptr;
 	}
 
-	internal unsafe static ProgInfo.ValidProductAndLevel** deh(std.hn* self)
+	internal unsafe static ProgInfo.ValidProductAndLevel** ProductPairFirstGet(std.hn* self)
 	{
 		ProgInfo.ValidProductAndLevel** ptr = (ProgInfo.ValidProductAndLevel**)self;
 		return ptr;
 	}
 
-	internal unsafe static std.ho* dei(std.hn* self)
+	internal unsafe static std.ho* ProductPairAllocatorGet(std.hn* self)
 	{
 		std.ho* ptr = (std.ho*)self;
 		return ptr;
 	}
 
-	internal unsafe static void dek(std.fo* self, ProgInfo.ValidProductAndLevel* _First, ProgInfo.ValidProductAndLevel* _Last)
+	internal unsafe static void ProductVectorOrphanRange(std.fo* self, ProgInfo.ValidProductAndLevel* _First, ProgInfo.ValidProductAndLevel* _Last)
 	{
 	}
 
-	internal unsafe static void den(std.hi._Bxty* self)
+	internal unsafe static void WStringBufferDestroy(std.hi._Bxty* self)
 	{
 	}
 
-	internal unsafe static std.hi* deo(std.gy* self)
+	internal unsafe static std.hi* WStringAllocatorBaseValGet(std.gy* self)
 	{
 		std.hi* ptr = (std.hi*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.hp* dep(std.gy* self)
+	internal unsafe static std.hp* WStringAllocatorBaseAllocatorGet(std.gy* self)
 	{
 		std.hp* ptr = (std.hp*)self;
 		return ptr;
@@ -490,76 +490,76 @@ internal partial class Module1
 	/// <summary>
 	/// Moves the stored pointer back by _Off bytes, so a negative _Off moves it forward.
 	/// </summary>
-	internal unsafe static std.gf* deu(std.gf* self, long _Off)
+	internal unsafe static std.gf* StringIteratorSubtract(std.gf* self, long _Off)
 	{
 		*(long*)self = unchecked(*(long*)self + -_Off);
 		return self;
 	}
 
-	internal unsafe static std.gf* dev(std.gf* self, sbyte* _Parg, std._Container_base0* _Pstring)
+	internal unsafe static std.gf* StringIteratorConstruct(std.gf* self, sbyte* _Parg, std._Container_base0* _Pstring)
 	{
 		*(long*)self = (long)_Parg;
 		return self;
 	}
 
 	/// <summary>
-	/// Same backward step as deu, for the gg pointer.
+	/// Same backward step as StringIteratorSubtract, for the gg pointer.
 	/// </summary>
-	internal unsafe static std.gg* dew(std.gg* self, long _Off)
+	internal unsafe static std.gg* StringConstIteratorSubtract(std.gg* self, long _Off)
 	{
 		*(long*)self = unchecked(*(long*)self + -_Off);
 		return self;
 	}
 
-	internal unsafe static std.gg* dex(std.gg* self, sbyte* _Parg, std._Container_base0* _Pstring)
+	internal unsafe static std.gg* StringConstIteratorConstruct(std.gg* self, sbyte* _Parg, std._Container_base0* _Pstring)
 	{
 		*(long*)self = (long)_Parg;
 		return self;
 	}
 
-	internal unsafe static void dey(std.hj._Bxty* self)
+	internal unsafe static void StringBufferDestroy(std.hj._Bxty* self)
 	{
 	}
 
-	internal unsafe static std.ht* dfb(std.ht* self, std.ht* _Al)
+	internal unsafe static std.ht* NarrowCharAllocatorCopy(std.ht* self, std.ht* _Al)
 	{
 		std.ht* ptr = self;
 		return ptr;
 	}
 
-	internal unsafe static std.hj* dfc(std.gz* self)
+	internal unsafe static std.hj* StringAllocatorBaseValGet(std.gz* self)
 	{
 		std.hj* ptr = (std.hj*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.hj* fjr(std.gz* self)
+	internal unsafe static std.hj* StringAllocatorBaseValRef(std.gz* self)
 	{
 		std.hj* ptr = (std.hj*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.ht* dfd(std.gz* self)
+	internal unsafe static std.ht* StringAllocatorBaseAllocatorGet(std.gz* self)
 	{
 		std.ht* ptr = (std.ht*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.ht* fjs(std.gz* self)
+	internal unsafe static std.ht* StringAllocatorBaseAllocatorRef(std.gz* self)
 	{
 		std.ht* ptr = (std.ht*)self;
 		return ptr;
 	}
 
-	internal unsafe static void dfe(std.gz* self)
+	internal unsafe static void StringAllocatorBaseOrphanAll(std.gz* self)
 	{
 	}
 
-	internal unsafe static void dff(std.gz* self, std.ht* _Al)
+	internal unsafe static void StringAllocatorBaseConstruct(std.gz* self, std.ht* _Al)
 	{
 	}
 
-	internal unsafe static void dfg(std.gz* self, std.ht* _Al)
+	internal unsafe static void StringAllocatorBaseAllocateProxy(std.gz* self, std.ht* _Al)
 	{
 	}
 
@@ -572,7 +572,7 @@ internal partial class Module1
 		return Module1.dfm(self, _Ptr, num);
 	}
 
-	internal unsafe static std.ht* dfs(std.cg* self, std.ht* _Plist)
+	internal unsafe static std.ht* StringGetAllocator(std.cg* self, std.ht* _Plist)
 	{
 		std.ht* ptr = _Plist;
 		return ptr;
@@ -581,7 +581,7 @@ internal partial class Module1
 	/// <summary>
 	/// Returns the pointer to the larger value, comparing as unsigned; on a tie _Left is returned.
 	/// </summary>
-	internal unsafe static ulong* dfu(ulong* _Left, ulong* _Right)
+	internal unsafe static ulong* LargerSize(ulong* _Left, ulong* _Right)
 	{
 		ulong* result;
 		if ((ulong)(*(long*)_Left) < (ulong)(*(long*)_Right))
@@ -633,51 +633,51 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static std.hv* dgk(std.hl* self)
+	internal unsafe static std.hv* EntryPairValueGet(std.hl* self)
 	{
 		std.hv* ptr = (std.hv*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.hv* fju(std.hl* self)
+	internal unsafe static std.hv* EntryPairValueRef(std.hl* self)
 	{
 		std.hv* ptr = (std.hv*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.hw* dgl(std.hl* self)
+	internal unsafe static std.hw* EntryPairAllocatorRef(std.hl* self)
 	{
 		std.hw* ptr = (std.hw*)self;
 		return ptr;
 	}
 
-	internal unsafe static void dgm(std.hl* self)
+	internal unsafe static void EntryPairDestroy(std.hl* self)
 	{
 	}
 
-	internal unsafe static FNELicense** fjk(std.hm* self)
+	internal unsafe static FNELicense** FNELicensePairFirstRef(std.hm* self)
 	{
 		FNELicense** ptr = (FNELicense**)self;
 		return ptr;
 	}
 
-	internal unsafe static std.hy* dgo(std.hm* self)
+	internal unsafe static std.hy* FNELicensePairValueGet(std.hm* self)
 	{
 		std.hy* ptr = (std.hy*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.hz* dgp(std.hm* self)
+	internal unsafe static std.hz* FNELicensePairAllocatorGet(std.hm* self)
 	{
 		std.hz* ptr = (std.hz*)self;
 		return ptr;
 	}
 
-	internal unsafe static void dgq(std.hm* self)
+	internal unsafe static void FNELicensePairDestroy(std.hm* self)
 	{
 	}
 
-	internal unsafe static void dgr(std.ft* self, FNELicense* _First, FNELicense* _Last)
+	internal unsafe static void FNELicenseVectorDestroyRange(std.ft* self, FNELicense* _First, FNELicense* _Last)
 	{
 		Module1.djy(_First, _Last, (std.hz*)self);
 	}
@@ -687,87 +687,87 @@ internal partial class Module1
 		Module1.djz(_First, _Last, (std.hw*)self);
 	}
 
-	internal unsafe static std.ho* dgx(std.ia* self)
+	internal unsafe static std.ho* ProductConstPairAllocatorGet(std.ia* self)
 	{
 		std.ho* ptr = (std.ho*)self;
 		return ptr;
 	}
 
-	internal unsafe static ProgInfo.ValidProductAndLevel** fjm(std.hn* self)
+	internal unsafe static ProgInfo.ValidProductAndLevel** ProductPairFirstRef(std.hn* self)
 	{
 		ProgInfo.ValidProductAndLevel** ptr = (ProgInfo.ValidProductAndLevel**)self;
 		return ptr;
 	}
 
-	internal unsafe static std.ib* dgz(std.hn* self)
+	internal unsafe static std.ib* ProductPairValueGet(std.hn* self)
 	{
 		std.ib* ptr = (std.ib*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.ib* fkb(std.hn* self)
+	internal unsafe static std.ib* ProductPairValueRef(std.hn* self)
 	{
 		std.ib* ptr = (std.ib*)self;
 		return ptr;
 	}
 
-	internal unsafe static void dha(std.hn* self)
+	internal unsafe static void ProductPairDestroy(std.hn* self)
 	{
 	}
 
-	internal unsafe static std.hi* dhe(std.hd* self)
+	internal unsafe static std.hi* WStringValPairValGet(std.hd* self)
 	{
 		std.hi* ptr = (std.hi*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.hp* dhf(std.hd* self)
+	internal unsafe static std.hp* WStringValPairAllocatorGet(std.hd* self)
 	{
 		std.hp* ptr = (std.hp*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.hi* fjo(std.gy* self)
+	internal unsafe static std.hi* WStringAllocatorBaseValRef(std.gy* self)
 	{
 		std.hi* ptr = (std.hi*)self;
 		return ptr;
 	}
 
-	internal unsafe static void dhi(std.gy* self)
+	internal unsafe static void WStringAllocatorBaseOrphanAll(std.gy* self)
 	{
 	}
 
-	internal unsafe static std.hj* dhl(std.he* self)
-	{
-		std.hj* ptr = (std.hj*)self;
-		return ptr;
-	}
-
-	internal unsafe static std.hj* fkf(std.he* self)
+	internal unsafe static std.hj* StringValPairValGet(std.he* self)
 	{
 		std.hj* ptr = (std.hj*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.ht* dhm(std.he* self)
+	internal unsafe static std.hj* StringValPairValRef(std.he* self)
+	{
+		std.hj* ptr = (std.hj*)self;
+		return ptr;
+	}
+
+	internal unsafe static std.ht* StringValPairAllocatorGet(std.he* self)
 	{
 		std.ht* ptr = (std.ht*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.ht* fkg(std.he* self)
+	internal unsafe static std.ht* StringValPairAllocatorRef(std.he* self)
 	{
 		std.ht* ptr = (std.ht*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.gf* dhn(std.gf* self, long _Off)
+	internal unsafe static std.gf* StringIteratorAdd(std.gf* self, long _Off)
 	{
 		*(long*)self = (*(long*)self) + _Off;
 		return self;
 	}
 
-	internal unsafe static std.gg* dho(std.gg* self, long _Off)
+	internal unsafe static std.gg* StringConstIteratorAdd(std.gg* self, long _Off)
 	{
 		*(long*)self = (*(long*)self) + _Off;
 		return self;
@@ -776,7 +776,7 @@ internal partial class Module1
 	/// <summary>
 	/// Largest byte count; ulong.MaxValue, with no limit below it.
 	/// </summary>
-	internal unsafe static ulong dhp(std.ht* self)
+	internal unsafe static ulong NarrowCharAllocatorMaxSize(std.ht* self)
 	{
 		ulong result = 18446744073709551615UL;
 		return result;
@@ -786,7 +786,7 @@ internal partial class Module1
 	/// Translates mode bits into a different flag set. Bit 1 clear sets 4, bit 2 clear sets 2, bit
 	/// 8 maps to 8 and bit 4 maps to 16. Example: _Mode 1 gives 2, and _Mode 0 gives 6.
 	/// </summary>
-	internal static int dhr(int _Mode)
+	internal static int TranslateModeFlags(int _Mode)
 	{
 		int num = 0;
 		if ((_Mode & 1) == 0)
@@ -809,12 +809,12 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static std.ht* dhs(std.ht* self)
+	internal unsafe static std.ht* NarrowCharAllocatorSelect(std.ht* self)
 	{
 		return self;
 	}
 
-	internal unsafe static void dht(char* _Left, char* _Right)
+	internal unsafe static void WCharTraitsAssign(char* _Left, char* _Right)
 	{
 		*(_Left) = *(_Right);
 	}
@@ -834,61 +834,61 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static std.hv* dhw(std.ij* self)
+	internal unsafe static std.hv* EntryConstPairValueGet(std.ij* self)
 	{
 		std.hv* ptr = (std.hv*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.hv* fkh(std.ij* self)
+	internal unsafe static std.hv* EntryConstPairValueRef(std.ij* self)
 	{
 		std.hv* ptr = (std.hv*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.hw* dhx(std.ij* self)
+	internal unsafe static std.hw* EntryConstPairAllocatorRef(std.ij* self)
 	{
 		std.hw* ptr = (std.hw*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.hy* dhy(std.ik* self)
+	internal unsafe static std.hy* FNELicenseConstPairValueGet(std.ik* self)
 	{
 		std.hy* ptr = (std.hy*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.hz* dhz(std.ik* self)
+	internal unsafe static std.hz* FNELicenseConstPairAllocatorGet(std.ik* self)
 	{
 		std.hz* ptr = (std.hz*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.hy* fjx(std.hm* self)
+	internal unsafe static std.hy* FNELicensePairValueRef(std.hm* self)
 	{
 		std.hy* ptr = (std.hy*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.ib* dia(std.ia* self)
+	internal unsafe static std.ib* ProductConstPairValueGet(std.ia* self)
 	{
 		std.ib* ptr = (std.ib*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.ib* fkl(std.ia* self)
+	internal unsafe static std.ib* ProductConstPairValueRef(std.ia* self)
 	{
 		std.ib* ptr = (std.ib*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.hi* fkc(std.hd* self)
+	internal unsafe static std.hi* WStringValPairValRef(std.hd* self)
 	{
 		std.hi* ptr = (std.hi*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.hy* fkj(std.ik* self)
+	internal unsafe static std.hy* FNELicenseConstPairValueRef(std.ik* self)
 	{
 		std.hy* ptr = (std.hy*)self;
 		return ptr;
@@ -927,23 +927,23 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static ProgInfo.ValidProductAndLevel* dij(ProgInfo.ValidProductAndLevel* _Arg)
+	internal unsafe static ProgInfo.ValidProductAndLevel* ProductForward(ProgInfo.ValidProductAndLevel* _Arg)
 	{
 		return _Arg;
 	}
 
-	internal unsafe static ProgInfo.ValidProductAndLevel* dik(ProgInfo.ValidProductAndLevel* _Ptr)
+	internal unsafe static ProgInfo.ValidProductAndLevel* ProductUnfancy(ProgInfo.ValidProductAndLevel* _Ptr)
 	{
 		ProgInfo.ValidProductAndLevel* result = _Ptr;
 		return result;
 	}
 
-	internal unsafe static std.hp* din(std.hp* _Arg)
+	internal unsafe static std.hp* CharAllocatorMove(std.hp* _Arg)
 	{
 		return _Arg;
 	}
 
-	internal unsafe static std.fr* dip(std.fr* _Arg)
+	internal unsafe static std.fr* WStringMove(std.fr* _Arg)
 	{
 		return _Arg;
 	}
@@ -951,7 +951,7 @@ internal partial class Module1
 	/// <summary>
 	/// Returns the pointer to the smaller value; on a tie _Left is returned.
 	/// </summary>
-	internal unsafe static ulong* dir(ulong* _Left, ulong* _Right)
+	internal unsafe static ulong* SmallerSize(ulong* _Left, ulong* _Right)
 	{
 		ulong* result;
 		if ((ulong)(*(long*)_Right) < (ulong)(*(long*)_Left))
@@ -965,17 +965,17 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static sbyte* dis(sbyte* _Ptr)
+	internal unsafe static sbyte* NarrowCharUnfancy(sbyte* _Ptr)
 	{
 		return _Ptr;
 	}
 
-	internal unsafe static std.hj* dit(std.hj* _Val)
+	internal unsafe static std.hj* StringValAddressOf(std.hj* _Val)
 	{
 		return _Val;
 	}
 
-	internal unsafe static sbyte* diu(sbyte* _Ptr)
+	internal unsafe static sbyte* NarrowCharToAddress(sbyte* _Ptr)
 	{
 		return _Ptr;
 	}
@@ -990,7 +990,7 @@ internal partial class Module1
 		return _Ptr;
 	}
 
-	internal unsafe static std.cg* dix(std.cg* _Val)
+	internal unsafe static std.cg* EntryValueAddressOf(std.cg* _Val)
 	{
 		return _Val;
 	}
@@ -1000,12 +1000,12 @@ internal partial class Module1
 		return _Val;
 	}
 
-	internal unsafe static std.cg* diz(std.cg* _Arg)
+	internal unsafe static std.cg* EntryAddressOf(std.cg* _Arg)
 	{
 		return _Arg;
 	}
 
-	internal unsafe static std.ht* dja(std.ht* _Arg)
+	internal unsafe static std.ht* NarrowCharAllocatorForward(std.ht* _Arg)
 	{
 		return _Arg;
 	}
@@ -1014,7 +1014,7 @@ internal partial class Module1
 	/// Compares the stored pointers as unsigned addresses and returns the higher one, or _Left on a
 	/// tie.
 	/// </summary>
-	internal unsafe static sbyte** djc(sbyte** _Left, sbyte** _Right)
+	internal unsafe static sbyte** HigherCharPointer(sbyte** _Left, sbyte** _Right)
 	{
 		sbyte** result;
 		if ((ulong)(*(long*)_Left) < (ulong)(*(long*)_Right))
@@ -1033,12 +1033,12 @@ internal partial class Module1
 		return _Val;
 	}
 
-	internal unsafe static char* djg(char* _Ptr)
+	internal unsafe static char* CharToAddress(char* _Ptr)
 	{
 		return _Ptr;
 	}
 
-	internal unsafe static void dji(std.ht* _Left, std.ht* _Right)
+	internal unsafe static void NarrowCharAllocatorPropagate(std.ht* _Left, std.ht* _Right)
 	{
 	}
 
@@ -1046,30 +1046,30 @@ internal partial class Module1
 	{
 	}
 
-	internal unsafe static char** djl(char** _Val)
+	internal unsafe static char** CharPointerAddressOf(char** _Val)
 	{
 		return _Val;
 	}
 
-	internal unsafe static void djm(std.hp* _Al, char** _Ptr)
+	internal unsafe static void CharPointerDestroy(std.hp* _Al, char** _Ptr)
 	{
 	}
 
-	internal unsafe static std.hi* djp(std.hi* _Val)
-	{
-		return _Val;
-	}
-
-	internal unsafe static sbyte** djq(sbyte** _Val)
+	internal unsafe static std.hi* WStringValAddressOf(std.hi* _Val)
 	{
 		return _Val;
 	}
 
-	internal unsafe static void djr(std.ht* _Al, sbyte** _Ptr)
+	internal unsafe static sbyte** NarrowCharPointerAddressOf(sbyte** _Val)
+	{
+		return _Val;
+	}
+
+	internal unsafe static void NarrowCharPointerDestroy(std.ht* _Al, sbyte** _Ptr)
 	{
 	}
 
-	internal unsafe static void dju(std.ht* _Al, sbyte** _Ptr, sbyte** _Val)
+	internal unsafe static void NarrowCharPointerConstruct(std.ht* _Al, sbyte** _Ptr, sbyte** _Val)
 	{
 		*(long*)_Ptr = (*(long*)_Val);
 	}
@@ -1095,7 +1095,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static std.hz* dkd(std.hz* self)
+	internal unsafe static std.hz* FNELicenseAllocatorSelect(std.hz* self)
 	{
 		return self;
 	}
@@ -1143,7 +1143,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static std.ho* dkn(std.ho* self)
+	internal unsafe static std.ho* ProductAllocatorSelect(std.ho* self)
 	{
 		return self;
 	}
@@ -1199,22 +1199,22 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static std.hp* dlc(std.hp* self)
+	internal unsafe static std.hp* CharAllocatorSelect(std.hp* self)
 	{
 		return self;
 	}
 
 	/// <summary>
 	/// Largest element count whose size in eight-byte elements still fits in ulong; it matches the
-	/// limit tested in dkm and dly.
+	/// limit tested in dkm and ProductByteCount.
 	/// </summary>
-	internal unsafe static ulong dld(std.ho* self)
+	internal unsafe static ulong ProductAllocatorMaxSize(std.ho* self)
 	{
 		ulong result = 2305843009213693951UL;
 		return result;
 	}
 
-	internal unsafe static std.ho* fjn(std.hn* self)
+	internal unsafe static std.ho* ProductPairAllocatorRef(std.hn* self)
 	{
 		std.ho* ptr = (std.ho*)self;
 		return ptr;
@@ -1225,39 +1225,39 @@ internal partial class Module1
 		Module1.dlw(_First, _Last, _Dest, (std.ho*)self);
 	}
 
-	internal unsafe static std.hi._Bxty* dlf(std.hi._Bxty* self)
+	internal unsafe static std.hi._Bxty* WStringBufferConstruct(std.hi._Bxty* self)
 	{
 		return self;
 	}
 
 	/// <summary>
 	/// Largest two-byte-character count whose byte size still fits in ulong; it matches the limit
-	/// in dlb and dlz.
+	/// in dlb and CharByteCount.
 	/// </summary>
-	internal unsafe static ulong dlg(std.hp* self)
+	internal unsafe static ulong CharAllocatorMaxSize(std.hp* self)
 	{
 		ulong result = 9223372036854775807UL;
 		return result;
 	}
 
-	internal unsafe static std.hp* fjp(std.gy* self)
+	internal unsafe static std.hp* WStringAllocatorBaseAllocatorRef(std.gy* self)
 	{
 		std.hp* ptr = (std.hp*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.hj._Bxty* dlh(std.hj._Bxty* self)
+	internal unsafe static std.hj._Bxty* StringBufferConstruct(std.hj._Bxty* self)
 	{
 		return self;
 	}
 
-	internal unsafe static std.ho* fjz(std.ia* self)
+	internal unsafe static std.ho* ProductConstPairAllocatorRef(std.ia* self)
 	{
 		std.ho* ptr = (std.ho*)self;
 		return ptr;
 	}
 
-	internal unsafe static std.hp* fkd(std.hd* self)
+	internal unsafe static std.hp* WStringValPairAllocatorRef(std.hd* self)
 	{
 		std.hp* ptr = (std.hp*)self;
 		return ptr;
@@ -1268,12 +1268,12 @@ internal partial class Module1
 		return _Arg;
 	}
 
-	internal unsafe static std.ht* dlm(std.ht* _Arg)
+	internal unsafe static std.ht* NarrowCharAllocatorMove(std.ht* _Arg)
 	{
 		return _Arg;
 	}
 
-	internal unsafe static void dji(std.ht* _Left, std.ht* _Right, std.dt _Tag)
+	internal unsafe static void NarrowCharAllocatorPropagate(std.ht* _Left, std.ht* _Right, std.dt _Tag)
 	{
 	}
 
@@ -1281,12 +1281,12 @@ internal partial class Module1
 	{
 	}
 
-	internal unsafe static void dlo(std.hp* _Al, char** _Ptr, char** _Val)
+	internal unsafe static void CharPointerConstruct(std.hp* _Al, char** _Ptr, char** _Val)
 	{
 		*(long*)_Ptr = (*(long*)_Val);
 	}
 
-	internal unsafe static sbyte** dlp(sbyte** _Arg)
+	internal unsafe static sbyte** NarrowCharPointerForward(sbyte** _Arg)
 	{
 		return _Arg;
 	}
@@ -1304,7 +1304,7 @@ internal partial class Module1
 	/// Element distance between two eight-byte-element pointers: the byte difference shifted right
 	/// by 3. Example: a 40-byte gap gives 5.
 	/// </summary>
-	internal unsafe static long dlx(ProgInfo.ValidProductAndLevel** _First, ProgInfo.ValidProductAndLevel** _Last)
+	internal unsafe static long ProductDistance(ProgInfo.ValidProductAndLevel** _First, ProgInfo.ValidProductAndLevel** _Last)
 	{
 		long result = *(long*)_Last - *(long*)_First >> 3;
 		return result;
@@ -1314,7 +1314,7 @@ internal partial class Module1
 	/// Byte size for _Count eight-byte elements, saturating at ulong.MaxValue when the multiply
 	/// would overflow; 2305843009213693951 is ulong.MaxValue divided by 8.
 	/// </summary>
-	internal static ulong dly(ulong _Count)
+	internal static ulong ProductByteCount(ulong _Count)
 	{
 		ulong result;
 		if (2305843009213693951UL < _Count)
@@ -1331,7 +1331,7 @@ internal partial class Module1
 	/// <summary>
 	/// Byte size for _Count two-byte characters, saturating when the multiply by 2 would overflow.
 	/// </summary>
-	internal static ulong dlz(ulong _Count)
+	internal static ulong CharByteCount(ulong _Count)
 	{
 		ulong result;
 		if (9223372036854775807UL < _Count)
@@ -1365,40 +1365,40 @@ internal partial class Module1
 		return result2;
 	}
 
-	internal unsafe static char** dmd(char** _Arg)
+	internal unsafe static char** CharPointerForward(char** _Arg)
 	{
 		char** ptr = _Arg;
 		return ptr;
 	}
 
-	internal unsafe static FNELicense* dme(FNELicense* _Ptr)
+	internal unsafe static FNELicense* FNELicenseUnfancy(FNELicense* _Ptr)
 	{
 		FNELicense* ptr = _Ptr;
 		return ptr;
 	}
 
-	internal unsafe static std.cg* dmg(std.cg* _Ptr)
+	internal unsafe static std.cg* EntryToAddress(std.cg* _Ptr)
 	{
 		std.cg* ptr = _Ptr;
 		return ptr;
 	}
 
-	internal unsafe static ProgInfo.ValidProductAndLevel* dmi(ProgInfo.ValidProductAndLevel* _Ptr)
+	internal unsafe static ProgInfo.ValidProductAndLevel* ProductToAddress(ProgInfo.ValidProductAndLevel* _Ptr)
 	{
 		ProgInfo.ValidProductAndLevel* ptr = _Ptr;
 		return ptr;
 	}
 
 	/// <summary>
-	/// Same distance as dlx; the tag only selects this overload.
+	/// Same distance as the overload without a tag; the tag only picks this overload.
 	/// </summary>
-	internal unsafe static long dmj(ProgInfo.ValidProductAndLevel** _First, ProgInfo.ValidProductAndLevel** _Last, std.random_access_iterator_tag _Tag)
+	internal unsafe static long ProductDistance(ProgInfo.ValidProductAndLevel** _First, ProgInfo.ValidProductAndLevel** _Last, std.random_access_iterator_tag _Tag)
 	{
 		long result = *(long*)_Last - *(long*)_First >> 3;
 		return result;
 	}
 
-	internal unsafe static ProgInfo.ValidProductAndLevel* dmk(ProgInfo.ValidProductAndLevel* _Src, long _Count)
+	internal unsafe static ProgInfo.ValidProductAndLevel* ProductGetUnwrappedN(ProgInfo.ValidProductAndLevel* _Src, long _Count)
 	{
 		return _Src;
 	}
@@ -1414,12 +1414,12 @@ internal partial class Module1
 		return _Result;
 	}
 
-	internal unsafe static void dmo(ProgInfo.ValidProductAndLevel** _It, ProgInfo.ValidProductAndLevel* _UIt)
+	internal unsafe static void ProductSeekWrapped(ProgInfo.ValidProductAndLevel** _It, ProgInfo.ValidProductAndLevel* _UIt)
 	{
 		*(long*)_It = (long)_UIt;
 	}
 
-	internal unsafe static ProgInfo.ValidProductAndLevel* dmv(ProgInfo.ValidProductAndLevel* _Arg)
+	internal unsafe static ProgInfo.ValidProductAndLevel* ProductAddressOf(ProgInfo.ValidProductAndLevel* _Arg)
 	{
 		return _Arg;
 	}
