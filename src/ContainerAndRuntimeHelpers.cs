@@ -188,9 +188,9 @@ internal partial class Module1
         // Each license record takes 120 bytes. For example, 3 records need 360 bytes, which goes
         // through @new.
         byteCount = _Count * 120;
-        if (153722867280912930ul < _Count)
+        if (maxCount < _Count)
         {
-            byteCount = 18446744073709551615ul;
+            byteCount = ulong.MaxValue;
         }
         // Requests of 4096 bytes or more go through dls and smaller nonzero ones through @new. A
         // count of zero allocates nothing and returns null.
@@ -262,9 +262,9 @@ internal partial class Module1
         byteCount = _Count * 120;
         // Uses the same clamp as LicenseAllocate, so any count above the limit gives the maximum
         // ulong value instead of a wrapped product.
-        if (153722867280912930ul < _Count)
+        if (maxCount < _Count)
         {
-            byteCount = 18446744073709551615ul;
+            byteCount = ulong.MaxValue;
         }
         result = byteCount;
         return result;
@@ -461,9 +461,9 @@ internal partial class Module1
         // Each element is one 8-byte pointer. 2305843009213693951 is the largest count whose byte
         // size still fits, and anything above it is clamped to the maximum ulong value.
         byteCount = _Count * 8;
-        if (2305843009213693951ul < _Count)
+        if (maxCount < _Count)
         {
-            byteCount = 18446744073709551615ul;
+            byteCount = ulong.MaxValue;
         }
         if (byteCount >= 4096)
         {
@@ -498,7 +498,7 @@ internal partial class Module1
     internal unsafe static ulong ByteContainerMaxSize(po* self)
     {
         ulong result = default(ulong);
-        result = 18446744073709551615ul;
+        result = ulong.MaxValue;
         return result;
     }
 
@@ -518,7 +518,7 @@ internal partial class Module1
 
     internal unsafe static ulong ByteAllocatorMaxSize(pt* allocator)
     {
-        ulong result = 18446744073709551615ul;
+        ulong result = ulong.MaxValue;
         return result;
     }
 
@@ -545,9 +545,9 @@ internal partial class Module1
         // Proxy records are 16 bytes each, and the limit 1152921504606846975 keeps count times 16
         // within 64 bits.
         byteCount = _Count * 16;
-        if (1152921504606846975ul < _Count)
+        if (maxCount < _Count)
         {
-            byteCount = 18446744073709551615ul;
+            byteCount = ulong.MaxValue;
         }
         if (byteCount >= 4096)
         {
@@ -669,9 +669,9 @@ internal partial class Module1
         ulong result = default(ulong);
         ulong maxCount = 1152921504606846975ul;
         byteCount = _Count * 16;
-        if (1152921504606846975ul < _Count)
+        if (maxCount < _Count)
         {
-            byteCount = 18446744073709551615ul;
+            byteCount = ulong.MaxValue;
         }
         result = byteCount;
         return result;
@@ -698,9 +698,9 @@ internal partial class Module1
         // Entries are 32 bytes each. For example, 200 entries need 6400 bytes, which is over 4096
         // and so goes through dls.
         byteCount = _Count * 32;
-        if (576460752303423487ul < _Count)
+        if (maxCount < _Count)
         {
-            byteCount = 18446744073709551615ul;
+            byteCount = ulong.MaxValue;
         }
         if (byteCount >= 4096)
         {
@@ -814,9 +814,9 @@ internal partial class Module1
         ulong result = default(ulong);
         ulong maxCount = 576460752303423487ul;
         byteCount = _Count * 32;
-        if (576460752303423487ul < _Count)
+        if (maxCount < _Count)
         {
-            byteCount = 18446744073709551615ul;
+            byteCount = ulong.MaxValue;
         }
         result = byteCount;
         return result;
@@ -1161,9 +1161,9 @@ internal partial class Module1
         // The wide-string vector uses 32-byte elements, with the same clamp and allocation split
         // as the entry vector.
         byteCount = _Count * 32;
-        if (576460752303423487ul < _Count)
+        if (maxCount < _Count)
         {
-            byteCount = 18446744073709551615ul;
+            byteCount = ulong.MaxValue;
         }
         if (byteCount >= 4096)
         {

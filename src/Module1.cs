@@ -54,7 +54,7 @@ internal partial class Module1
 
 	internal static long DifferenceMax()
 	{
-		long result = 9223372036854775807L;
+		long result = long.MaxValue;
 		return result;
 	}
 
@@ -778,7 +778,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static ulong NarrowCharAllocatorMaxSize(std.ht* self)
 	{
-		ulong result = 18446744073709551615UL;
+		ulong result = ulong.MaxValue;
 		return result;
 	}
 
