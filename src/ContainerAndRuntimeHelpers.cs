@@ -302,7 +302,7 @@ internal partial class Module1
 
     internal unsafe static void LicenseSeekWrapped(SKU_FNELicense** _It, SKU_FNELicense* _UIt)
     {
-        *(SKU_FNELicense**)_It = _UIt;
+        *_It = _UIt;
     }
 
     internal unsafe static SKU_FNELicense* LicenseMove(SKU_FNELicense* _Arg)
@@ -787,7 +787,7 @@ internal partial class Module1
 
     internal unsafe static void BytePointerSeekWrapped(byte*** _It, byte** _UIt)
     {
-        *(byte***)_It = _UIt;
+        *_It = _UIt;
     }
 
     internal unsafe static void BytePointerDestroyRange(byte** first, byte** last, px* allocator, dt tag)
@@ -916,7 +916,7 @@ internal partial class Module1
         {
             delete(self, 24ul);
         }
-        void* result = (void*)self;
+        void* result = self;
         return result;
     }
 
@@ -979,7 +979,7 @@ internal partial class Module1
     internal unsafe static int CodecvtUnshift(sg* self, _Mbstatet* state, sbyte* _First2, sbyte* last2, sbyte** _Mid2)
     {
         int result = default(int);
-        *(sbyte**)_Mid2 = _First2;
+        *_Mid2 = _First2;
         result = 0;
         return result;
     }

@@ -22,13 +22,13 @@ internal partial class Module1
 
 	internal unsafe static void cxc(std.exception_ptr* self)
 	{
-		Module1.__ExceptionPtrDestroy((void*)self);
+		Module1.__ExceptionPtrDestroy(self);
 	}
 
 	[SpecialName]
 	internal unsafe static std.exception_ptr* cxd(std.exception_ptr* self, std.exception_ptr* _Rhs)
 	{
-		Module1.__ExceptionPtrCopy((void*)self, (void*)_Rhs);
+		Module1.__ExceptionPtrCopy(self, _Rhs);
 		return self;
 	}
 
@@ -38,7 +38,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static char* wmemcpy(char* _S1, char* _S2, ulong _N)
 	{
-		char* result = (char*)Module1.memcpy((void*)_S1, (void*)_S2, unchecked(_N * 2UL));
+		char* result = (char*)Module1.memcpy(_S1, _S2, unchecked(_N * 2UL));
 		return result;
 	}
 
@@ -48,7 +48,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static char* wmemmove(char* _S1, char* _S2, ulong _N)
 	{
-		char* result = (char*)Module1.memmove((void*)_S1, (void*)_S2, unchecked(_N * 2UL));
+		char* result = (char*)Module1.memmove(_S1, _S2, unchecked(_N * 2UL));
 		return result;
 	}
 
@@ -60,7 +60,7 @@ internal partial class Module1
 
 	internal unsafe static int cxf(sbyte* _First1, sbyte* _First2, ulong _Count)
 	{
-		int result = Module1.memcmp((void*)_First1, (void*)_First2, _Count);
+		int result = Module1.memcmp(_First1, _First2, _Count);
 		return result;
 	}
 
@@ -72,7 +72,7 @@ internal partial class Module1
 
 	internal unsafe static sbyte* cxh(sbyte* _First1, sbyte* _First2, ulong _Count)
 	{
-		sbyte* result = (sbyte*)Module1.memcpy((void*)_First1, (void*)_First2, _Count);
+		sbyte* result = (sbyte*)Module1.memcpy(_First1, _First2, _Count);
 		return result;
 	}
 
@@ -82,13 +82,13 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static sbyte* cxi(sbyte* _First, ulong _Count, sbyte* _Ch)
 	{
-		sbyte* result = (sbyte*)Module1.memchr((void*)_First, *_Ch, _Count);
+		sbyte* result = (sbyte*)Module1.memchr(_First, *_Ch, _Count);
 		return result;
 	}
 
 	internal unsafe static sbyte* cxj(sbyte* _First1, sbyte* _First2, ulong _Count)
 	{
-		sbyte* result = (sbyte*)Module1.memmove((void*)_First1, (void*)_First2, _Count);
+		sbyte* result = (sbyte*)Module1.memmove(_First1, _First2, _Count);
 		return result;
 	}
 
@@ -584,7 +584,7 @@ internal partial class Module1
 	internal unsafe static ulong* LargerSize(ulong* _Left, ulong* _Right)
 	{
 		ulong* result;
-		if ((ulong)(*(long*)_Left) < (ulong)(*(long*)_Right))
+		if (*_Left < *_Right)
 		{
 			result = _Right;
 		}
@@ -629,7 +629,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static char* dgg(char* _First1, char* _First2, ulong _Count)
 	{
-		char* result = (char*)Module1.memcpy((void*)_First1, (void*)_First2, unchecked(_Count * 2UL));
+		char* result = (char*)Module1.memcpy(_First1, _First2, unchecked(_Count * 2UL));
 		return result;
 	}
 
@@ -816,7 +816,7 @@ internal partial class Module1
 
 	internal unsafe static void WCharTraitsAssign(char* _Left, char* _Right)
 	{
-		*(_Left) = *(_Right);
+		*_Left = *_Right;
 	}
 
 	/// <summary>
@@ -824,7 +824,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static char* dhu(char* _First1, char* _First2, ulong _Count)
 	{
-		char* result = (char*)Module1.memmove((void*)_First1, (void*)_First2, unchecked(_Count * 2UL));
+		char* result = (char*)Module1.memmove(_First1, _First2, unchecked(_Count * 2UL));
 		return result;
 	}
 
@@ -954,7 +954,7 @@ internal partial class Module1
 	internal unsafe static ulong* SmallerSize(ulong* _Left, ulong* _Right)
 	{
 		ulong* result;
-		if ((ulong)(*(long*)_Right) < (ulong)(*(long*)_Left))
+		if (*_Right < *_Left)
 		{
 			result = _Right;
 		}
@@ -1017,7 +1017,7 @@ internal partial class Module1
 	internal unsafe static sbyte** HigherCharPointer(sbyte** _Left, sbyte** _Right)
 	{
 		sbyte** result;
-		if ((ulong)(*(long*)_Left) < (ulong)(*(long*)_Right))
+		if (*_Left < *_Right)
 		{
 			result = _Right;
 		}
@@ -1154,7 +1154,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void dkx(std.ag.__l11.ej* self, sbyte* _New_ptr, sbyte* _Old_ptr, ulong _Old_size)
 	{
-		Module1.memcpy((void*)_New_ptr, (void*)_Old_ptr, _Old_size + 1UL);
+		Module1.memcpy(_New_ptr, _Old_ptr, _Old_size + 1UL);
 	}
 
 	/// <summary>
@@ -1353,7 +1353,7 @@ internal partial class Module1
 	internal unsafe static bool dma(sbyte* _Left, ulong _Left_size, sbyte* _Right, ulong _Right_size)
 	{
 		int result;
-		if (_Left_size == _Right_size && Module1.memcmp((void*)_Left, (void*)_Right, _Left_size) == 0)
+		if (_Left_size == _Right_size && Module1.memcmp(_Left, _Right, _Left_size) == 0)
 		{
 			result = 1;
 		}
