@@ -100,17 +100,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool CharTraitsEquals(sbyte* _Left, sbyte* _Right)
 	{
-		int result;
-		if (*_Left == *_Right)
-		{
-			result = 1;
-		}
-		else
-		{
-			result = 0;
-		}
-		bool result2 = result != 0;
-		return result2;
+		return *_Left == *_Right;
 	}
 
 	internal unsafe static sbyte CharTraitsToCharType(int* _Meta)
@@ -130,17 +120,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool CharTraitsEqIntType(int* _Left, int* _Right)
 	{
-		int result;
-		if (*_Left == *_Right)
-		{
-			result = 1;
-		}
-		else
-		{
-			result = 0;
-		}
-		bool result2 = result != 0;
-		return result2;
+		return *_Left == *_Right;
 	}
 
 	/// <summary>
@@ -232,17 +212,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool cze(ActivationRegEntry* lhs, ActivationRegEntry* rhs)
 	{
-		int result;
-		if (!Module1.dnl(lhs, rhs))
-		{
-			result = 1;
-		}
-		else
-		{
-			result = 0;
-		}
-		bool result2 = result != 0;
-		return result2;
+		return !Module1.dnl(lhs, rhs);
 	}
 
 	internal unsafe static void czu(FNEActivationHelperWin* self)
@@ -294,16 +264,7 @@ internal partial class Module1
 		}
 		else
 		{
-			int result2;
-			if (!Module1.dan(self))
-			{
-				result2 = 1;
-			}
-			else
-			{
-				result2 = 0;
-			}
-			result = (result2 != 0);
+			result = !Module1.dan(self);
 		}
 		return result;
 	}
@@ -900,17 +861,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool dif(std.cg* _Left, std.cg* _Right)
 	{
-		int result;
-		if (!Module1.dkv(_Left, _Right))
-		{
-			result = 1;
-		}
-		else
-		{
-			result = 0;
-		}
-		bool result2 = result != 0;
-		return result2;
+		return !Module1.dkv(_Left, _Right);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -1352,17 +1303,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool dma(sbyte* _Left, ulong _Left_size, sbyte* _Right, ulong _Right_size)
 	{
-		int result;
-		if (_Left_size == _Right_size && Module1.memcmp(_Left, _Right, _Left_size) == 0)
-		{
-			result = 1;
-		}
-		else
-		{
-			result = 0;
-		}
-		bool result2 = result != 0;
-		return result2;
+		return _Left_size == _Right_size && Module1.memcmp(_Left, _Right, _Left_size) == 0;
 	}
 
 	internal unsafe static char** CharPointerForward(char** _Arg)
